@@ -1,0 +1,78 @@
+using UnityEngine;
+
+public class EnemyChecker : MonoBehaviour
+{
+    public AIMain AIMain;
+    string EnemyTag;
+    [Header("Место глаза")]
+    public Transform Eye;
+    Transform tr;
+    public LayerMask Mask;
+    public float Radius = 50;
+    Transform enemy;
+    Transform myTransform;
+    public float MaxAngle = 35;
+    public float EngageDistance = 50;
+    void Start()
+    {
+        myTransform = transform;
+        // EngageDistance is cubed so it can be compared with sqrMagnitude. The default of 50
+        // becomes 125000.
+        EngageDistance = EngageDistance * EngageDistance * EngageDistance;
+        EnemyTag = AIMain.MyEnemyName;
+        AutoUpdate();
+    }
+
+    /// <summary>
+    /// This polls every 2 s, and only while the AI is patrolling. Only the first collider carrying
+    /// the enemy tag is considered, whether or not it passes the angle test.
+    /// </summary>
+    void AutoUpdate()
+    {
+        if (AIMain.state == AIState.Patrul)
+        {
+            Collider[] cols = Physics.OverlapSphere(transform.position, Radius);
+            foreach (Collider col in cols)
+            {
+                if (col.tag == EnemyTag)
+                {
+                    enemy = col.transform;
+                    // This measures the angle between two position vectors as seen from the world
+                    // origin, not the angle from the eye's forward direction.
+                    if (Vector3.Angle(enemy.position, Eye.position) < MaxAngle)
+                    {
+                        AIMain.Enemy = enemy;
+                        AIMain.state = AIState.Attack;
+                        // Every object sharing this object's tag and inside the engage range gets
+                        // SetEnemy, which includes this object itself.
+                        GameObject[] spawnPoints = GameObject.FindGameObjectsWithTag(tag);
+                        Vector3 MyPos = myTransform.position;
+                        foreach (GameObject x in spawnPoints)
+                        {
+                            if ((x.transform.position - MyPos).sqrMagnitude < EngageDistance)
+                            {
+                                x.SendMessage("SetEnemy", enemy);
+                            }
+                        }
+                    }
+                    break;
+                }
+            }
+        }
+        if (!AIMain)
+        {
+            Destroy(this);
+        }
+        Invoke("AutoUpdate", 2f);
+    }
+    void SetEnemy(Transform Enemy)
+    {
+        AIMain.Enemy = Enemy;
+        AIMain.state = AIState.Attack;
+    }
+    void OnDrawGizmos()
+    {
+        Gizmos.color = Color.magenta;
+        Gizmos.DrawWireSphere(transform.position, EngageDistance);
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class WayPointManager : MonoBehaviour {
+
+    public Transform[] WayPoints;
+    /// <summary>
+    /// This draws consecutive waypoint links and then closes the loop from the last point back to
+    /// the first. It needs at least one waypoint.
+    /// </summary>
+    void OnDrawGizmos()
+    {
+        for(int i = 0; i < WayPoints.Length; i++)
+        {
+            if (i > 0 && i < WayPoints.Length)
+            {
+                Gizmos.DrawLine(WayPoints[i - 1].position, WayPoints[i].position);
+            }
+        }
+        Gizmos.DrawLine(WayPoints[0].position, WayPoints[WayPoints.Length-1].position);
+    }
+}
