@@ -1,0 +1,5 @@
+public enum RagdollState
+{
+    Animated,
+    Ragdolled
+}

@@ -1,0 +1,5 @@
+public enum WeaponState
+{
+    Pistol,
+    Rifle
+}
