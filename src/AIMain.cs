@@ -853,10 +853,10 @@ public class AIMain : MonoBehaviour
                     } while (!ok);
                     Agent.destination = hit.point;
                     Agent.Resume();
+                    AgentGo = true;
                     SpeedRun();
                     LockHit = hit.point;
                     SetRandom = false;
-                    AgentGo = true;
                 }
                 else if (!SetRandom)
                 {
