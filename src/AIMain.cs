@@ -197,16 +197,12 @@ public class AIMain : MonoBehaviour
         }
         animator.SetFloat("Vertical", curSpeed);
     }
-    /// <summary>
-    /// SpeedRun re-invokes SpeedGo rather than itself. After the first step, the ramp therefore
-    /// continues toward AnimSpeed, not toward 1.
-    /// </summary>
     void SpeedRun()
     {
         curSpeed += Time.deltaTime * 10;
         if (curSpeed < 1 && AgentGo)
         {
-            Invoke("SpeedGo", Time.deltaTime);
+            Invoke("SpeedRun", Time.deltaTime);
             Agent.speed = RunSpeed;
         }
         else
@@ -223,10 +219,9 @@ public class AIMain : MonoBehaviour
     {
         OneRandom = true;
         curSpeed -= Time.deltaTime * 10;
-        // Even while slowing down, this re-invokes SpeedGo, which pushes curSpeed back up.
         if (curSpeed > 0 && AgentGo)
         {
-            Invoke("SpeedGo", Time.deltaTime);
+            Invoke("SpeedIdle", Time.deltaTime);
         }
         else
         {

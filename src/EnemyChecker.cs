@@ -37,9 +37,7 @@ public class EnemyChecker : MonoBehaviour
                 if (col.tag == EnemyTag)
                 {
                     enemy = col.transform;
-                    // This measures the angle between two position vectors as seen from the world
-                    // origin, not the angle from the eye's forward direction.
-                    if (Vector3.Angle(enemy.position, Eye.position) < MaxAngle)
+                    if (Vector3.Angle(Eye.forward, enemy.position - Eye.position) < MaxAngle)
                     {
                         AIMain.Enemy = enemy;
                         AIMain.state = AIState.Attack;

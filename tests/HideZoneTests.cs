@@ -1,8 +1,6 @@
 using UnityEngine;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class HideZoneTests
 {
     static GameObject Make(string name, string tag, Vector3 position)
