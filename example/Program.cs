@@ -51,6 +51,7 @@ public static class Program
         Engine.DrawGizmos();
         Phase("Patrol: to the next waypoint, idle, go on", () => enemy.statePatrul == AIStatePatrul.Idle, 10);
         Phase("Patrol: idle, then on to the next waypoint", () => enemy.statePatrul == AIStatePatrul.Go, 10);
+        ExampleScene.RunUntil(Watch, 0.5f);
         scene.PlacePlayerAhead(enemy, 10);
         Phase("Spot and alert: the player walks in front of the enemy", () => enemy.state == AIState.Attack && scene.Ally.state != AIState.Patrul, 5);
         Phase("Fight: bursts, repositions, reload at a hide zone, swap to the pistol", () => enemy.curWeapon.AmmoIn == 0 && enemy.curWeapon.AmmoHave == 0 && enemy.curWeapon == enemy.Weapons[1], 120);
