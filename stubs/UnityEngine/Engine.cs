@@ -81,7 +81,7 @@ namespace UnityEngine
             }
         }
 
-        static List<T> Active<T>()
+        internal static List<T> Active<T>()
         {
             return objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
         }

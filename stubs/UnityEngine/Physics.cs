@@ -2,7 +2,6 @@
 // overlaps and moving rigidbodies, with only the members that the scripts, the example and the
 // tests call.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -75,14 +74,9 @@ namespace UnityEngine
 
     public static class Physics
     {
-        static List<Collider> Colliders()
-        {
-            return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).ToList();
-        }
-
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
-            return Colliders().Where(c => c.Overlaps(position, radius)).ToArray();
+            return Engine.Active<Collider>().Where(c => c.Overlaps(position, radius)).ToArray();
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
@@ -109,7 +103,7 @@ namespace UnityEngine
         {
             hit = new RaycastHit { distance = Mathf.Infinity };
             Vector3 unit = direction.normalized;
-            foreach (Collider c in Colliders())
+            foreach (Collider c in Engine.Active<Collider>())
             {
                 float distance;
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.gameObject != leaveOut && c.Cast(origin, unit, out distance) && distance <= maxDistance && distance < hit.distance)
