@@ -59,7 +59,8 @@ public class ExampleScene
         scene.BulletPrefab = scene.BulletLike("Bullet");
 
         GameObject level = Make("Level", null, Vector3.zero);
-        Box("Floor", level, new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), 0);
+        // The floor's top is at height 1, where the enemies and the player stand.
+        Box("Floor", level, new Vector3(0, 0.5f, 0), new Vector3(200, 1, 200), 0);
         Box("Wall", level, new Vector3(6, 1.5f, 21), new Vector3(6, 3, 1), 0);
         Box("Wall", level, new Vector3(-10, 1.5f, 8), new Vector3(1, 3, 6), 0);
         GameObject system = Make("System", null, Vector3.zero);
@@ -72,15 +73,18 @@ public class ExampleScene
         scene.Ally = scene.MakeEnemy("Ally", new Vector3(30, 1, 10), new Vector3(30, 1, 0), new Vector3(36, 1, 0));
 
         // The player: a root collider on a layer that line of sight leaves out, and a hitbox on a
-        // layer that it meets. It starts far out of sight.
-        scene.Player = Box("Player", null, new Vector3(0, 1, 150), new Vector3(0.8f, 1.8f, 0.8f), 10).gameObject;
+        // layer that it meets, both a hair above its feet. It starts far out of sight.
+        BoxCollider body = Box("Player", null, new Vector3(0, 1, 150), new Vector3(0.8f, 1.8f, 0.8f), 10);
+        body.center = new Vector3(0, 0.91f, 0);
+        scene.Player = body.gameObject;
         scene.Player.tag = "Player";
-        Box("Hitbox", scene.Player, scene.Player.transform.position, new Vector3(0.6f, 1.6f, 0.6f), 8);
+        Box("Hitbox", scene.Player, scene.Player.transform.position, new Vector3(0.6f, 1.6f, 0.6f), 8).center = new Vector3(0, 0.81f, 0);
         return scene;
     }
 
     /// <summary>
-    /// An enemy as its prefab would be: it stands at the first waypoint, facing the second.
+    /// An enemy as its prefab would be: it stands at the first waypoint, facing the second, and its
+    /// eye looks a little down at the ground ahead.
     /// </summary>
     AIMain MakeEnemy(string name, params Vector3[] route)
     {
@@ -95,19 +99,20 @@ public class ExampleScene
         GameObject wayPoints = Make("WayPoints", root, at);
         wayPoints.AddComponent<WayPointManager>().WayPoints = route.Select(p => Make("WayPoint", wayPoints, p).transform).ToArray();
         checker.AIMain = ai;
-        checker.Eye = Make("Eye", root, at + new Vector3(0, 0.6f, 0.2f)).transform;
-        ai.CheckHere = Make("CheckHere", root, at + new Vector3(0, 0.5f, 0.3f)).transform;
+        checker.Eye = Make("Eye", root, at + new Vector3(0, 1.5f, 0.2f)).transform;
+        checker.Eye.rotation = Quaternion.LookRotation(new Vector3(0, -0.5f, 1));
+        ai.CheckHere = Make("CheckHere", root, at + new Vector3(0, 1.4f, 0.3f)).transform;
         ai.RandomCasts = new[] { Vector3.right, Vector3.forward, Vector3.right * -1, Vector3.forward * -1 }.Select(d =>
         {
-            Transform cast = Make("RandomCast", root, at).transform;
-            cast.rotation = Quaternion.LookRotation(d - Vector3.up * 0.15f);
+            Transform cast = Make("RandomCast", root, at + Vector3.up).transform;
+            cast.rotation = Quaternion.LookRotation(d - Vector3.up * 0.12f);
             return cast;
         }).ToArray();
         ai.WeaponSpawnPoint = Make("WeaponSpawnPoint", root, at + new Vector3(0.3f, 0, 0.3f)).transform;
         ai.RagdollControl = Make("RagdollControl", root, at);
-        Box("Hips", ai.RagdollControl, at + new Vector3(0, -0.3f, 0), new Vector3(0.4f, 0.4f, 0.3f), 9).gameObject.AddComponent<Rigidbody>();
-        Box("Chest", ai.RagdollControl, at + new Vector3(0, 0.2f, 0), new Vector3(0.5f, 0.6f, 0.3f), 9).gameObject.AddComponent<Rigidbody>();
-        Box("Head", ai.RagdollControl, at + new Vector3(0, 0.65f, 0), new Vector3(0.3f, 0.3f, 0.3f), 9).gameObject.AddComponent<Rigidbody>();
+        Box("Hips", ai.RagdollControl, at + new Vector3(0, 0.6f, 0), new Vector3(0.4f, 0.4f, 0.3f), 9).gameObject.AddComponent<Rigidbody>();
+        Box("Chest", ai.RagdollControl, at + new Vector3(0, 1.1f, 0), new Vector3(0.5f, 0.6f, 0.3f), 9).gameObject.AddComponent<Rigidbody>();
+        Box("Head", ai.RagdollControl, at + new Vector3(0, 1.55f, 0), new Vector3(0.3f, 0.3f, 0.3f), 9).gameObject.AddComponent<Rigidbody>();
         ai.Weapons = new[] { Weapon(root, "Rifle", WeaponState.Rifle, 6, 20), Weapon(root, "Pistol", WeaponState.Pistol, 3, 15) };
         ai.MaleBullet = BulletLike("MaleBullet");
         ai.FirePistol = Clip(0.8f);
@@ -118,6 +123,7 @@ public class ExampleScene
         ai.ReloadRifle = Clip(2);
         ai.IdleTime = 2;
         ai.MaleAttackDist = 2;
+        ai.StopFindDist = 40;
         ai.statePatrul = AIStatePatrul.Idle;
         ai.List = 1 << 0 | 1 << 8;
         return ai;
@@ -125,7 +131,7 @@ public class ExampleScene
 
     EnemyWeapon Weapon(GameObject root, string name, WeaponState type, int ammo, float distance)
     {
-        Vector3 at = root.transform.position + new Vector3(0.25f, 0.3f, 0.3f);
+        Vector3 at = root.transform.position + new Vector3(0.25f, 1.2f, 0.3f);
         GameObject weapon = Make(name, root, at);
         GameObject muzzle = Make("Muzzle", weapon, at + new Vector3(0, 0, 0.5f));
         muzzle.SetActive(false);

@@ -69,7 +69,7 @@ public static class Program
         Console.WriteLine("== Death: the player steps in front of the enemy and shoots its chest ==");
         scene.PlacePlayerAhead(enemy, 3);
         Rigidbody chest = enemy.RagdollControl.GetComponentsInChildren<Rigidbody>()[1];
-        scene.Shoot(scene.Player.transform.position, chest.transform.position, 100);
+        scene.Shoot(scene.Player.transform.position + Vector3.up, chest.transform.position, 100);
         ExampleScene.RunUntil(Watch, 3);
         Console.WriteLine("Dropped weapons: {0}; ragdoll kinematic: {1}; animator enabled: {2}; EnemyChecker left: {3}",
             GameObject.FindGameObjectsWithTag("Weapon").Length, chest.isKinematic, enemy.animator.enabled, enemy.GetComponent<EnemyChecker>() != null);

@@ -140,9 +140,10 @@ public class AIMain : MonoBehaviour
     public LayerMask List;
     #region Speed
     /// <summary>
-    /// Start cubes StopDist, StopFindDist and MaleAttackDist, and StartWeapons cubes each
-    /// AttackDistance, so they can be compared against sqrMagnitude values. For example, StopDist 2
-    /// becomes 8, and 15 becomes 3375. Start must run once only, or the values get cubed again.
+    /// Start squares StopFindDist and MaleAttackDist, and StartWeapons squares each AttackDistance,
+    /// so they can be compared against sqrMagnitude values: 15 becomes 225. StopDist is cubed, so 2
+    /// becomes 8 (about 2.8 squared), which gives the arrival checks room past the agent's stopping
+    /// distance of StopDist. Start must run once only, or the values change again.
     /// </summary>
     void Start()
     {
@@ -164,8 +165,8 @@ public class AIMain : MonoBehaviour
         // with its cube.
         Agent.stoppingDistance = StopDist;
         StopDist = StopDist * StopDist * StopDist;
-        StopFindDist = StopFindDist * StopFindDist * StopFindDist;
-        MaleAttackDist = MaleAttackDist * MaleAttackDist * MaleAttackDist;
+        StopFindDist = StopFindDist * StopFindDist;
+        MaleAttackDist = MaleAttackDist * MaleAttackDist;
         WayPointManager = GetComponentInChildren<WayPointManager>();
         List<Vector3> WP = new List<Vector3>(0);
         foreach (Transform T in WayPointManager.WayPoints)
@@ -200,10 +201,10 @@ public class AIMain : MonoBehaviour
     void SpeedRun()
     {
         curSpeed += Time.deltaTime * 10;
+        Agent.speed = RunSpeed;
         if (curSpeed < 1 && AgentGo)
         {
             Invoke("SpeedRun", Time.deltaTime);
-            Agent.speed = RunSpeed;
         }
         else
         {
@@ -431,8 +432,10 @@ public class AIMain : MonoBehaviour
     /// </summary>
     IEnumerator Malefire()
     {
-        // This throws if MeleeSound is empty, unlike the FireSound check.
-        PlaySound(curWeapon.MeleeSound[Random.Range(0, curWeapon.MeleeSound.Length)]);
+        if (curWeapon.MeleeSound.Length > 0)
+        {
+            PlaySound(curWeapon.MeleeSound[Random.Range(0, curWeapon.MeleeSound.Length)]);
+        }
         if (curWeapon.WeaponType == WeaponState.Pistol)
         {
             yield return new WaitForSeconds(MalePistol.length / 2);
@@ -479,7 +482,7 @@ public class AIMain : MonoBehaviour
             bool seePlayer = true;
             while (seePlayer)
             {
-                if (!Physics.Linecast(myPos, EnemyPos) || (myPos - point).sqrMagnitude < StopDist)
+                if (Physics.Linecast(myPos, EnemyPos) || (myPos - point).sqrMagnitude < StopDist)
                 {
                     seePlayer = false;
                 }
@@ -568,7 +571,7 @@ public class AIMain : MonoBehaviour
         {
             x.Weapon.SetActive(false);
             x.PreAttackDistance = x.AttackDistance;
-            x.AttackDistance = x.AttackDistance * x.AttackDistance * x.AttackDistance;
+            x.AttackDistance = x.AttackDistance * x.AttackDistance;
         }
         curWeapon = Weapons[id];
         curWeapon.Weapon.SetActive(true);
@@ -673,8 +676,7 @@ public class AIMain : MonoBehaviour
             Debug.DrawLine(CheckPos, EnemyPos);
 
             #region Dist
-            // Past StopFindDist (squared against a cubed value) the agent gives up the chase and
-            // resumes patrol.
+            // Past StopFindDist the agent gives up the chase and resumes patrol.
             if (curDist > StopFindDist)
             {
                 LastStateGo=true;
@@ -708,10 +710,9 @@ public class AIMain : MonoBehaviour
                                 UpdateWeapons(1);
                             }
                             Debug.LogError(hit.collider.tag + " " + MyEnemyName + " " + hit.collider.name);
-                            // The hit collider must have a parent transform, and that parent's tag
-                            // has to match MyEnemyName. The 2 unit slack is compared against the
-                            // unsquared weapon range.
-                            if (hit.collider.transform.parent.tag == MyEnemyName && hit.distance - 2 < curWeapon.PreAttackDistance && !FiringNaw)
+                            // The hit collider's parent must be tagged MyEnemyName. The 2 unit slack
+                            // is compared against the unsquared weapon range.
+                            if (hit.collider.transform.parent != null && hit.collider.transform.parent.tag == MyEnemyName && hit.distance - 2 < curWeapon.PreAttackDistance && !FiringNaw)
                             {
                                 if ((Angle < 7 || (Angle < 50 && curDist < MaleAttackDist)) && LastAttack < Time.timeSinceLevelLoad)
                                 {
@@ -834,9 +835,10 @@ public class AIMain : MonoBehaviour
                     FireZero();
                     bool ok = false;
                     RaycastHit hit;
-                    // This loops until a random probe ray hits an untagged collider within 15
-                    // units. If no probe can ever hit one, the loop never ends and the frame
-                    // freezes.
+                    // This draws random probes until one ray hits an untagged collider within 15
+                    // units. If none does within ten draws for each probe, the point is where it
+                    // stands, so it arrives at once and attacks again.
+                    int tries = RandomCasts.Length * 10;
                     do
                     {
                         int castIndex = Random.Range(0, RandomCasts.Length);
@@ -845,7 +847,11 @@ public class AIMain : MonoBehaviour
                         {
                             ok = true;
                         }
-                    } while (!ok);
+                    } while (!ok && --tries > 0);
+                    if (!ok)
+                    {
+                        hit.point = myPos;
+                    }
                     Agent.destination = hit.point;
                     Agent.Resume();
                     AgentGo = true;

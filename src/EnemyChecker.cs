@@ -16,9 +16,9 @@ public class EnemyChecker : MonoBehaviour
     void Start()
     {
         myTransform = transform;
-        // EngageDistance is cubed so it can be compared with sqrMagnitude. The default of 50
-        // becomes 125000.
-        EngageDistance = EngageDistance * EngageDistance * EngageDistance;
+        // EngageDistance is squared so it can be compared with sqrMagnitude. The default of 50
+        // becomes 2500.
+        EngageDistance = EngageDistance * EngageDistance;
         EnemyTag = AIMain.MyEnemyName;
         AutoUpdate();
     }

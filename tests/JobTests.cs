@@ -6,27 +6,34 @@ using Xunit;
 
 public class JobTests : SceneTests
 {
-    [Fact]
-    public void APlayerAheadOfTheEyeTurnsTheEnemyAndItsAllyToAttack()
+    [Theory]
+    [InlineData(10, true)]
+    [InlineData(-50, false)]
+    public void APlayerAheadOfTheEyeTurnsTheEnemyAndItsAllyInsideEngageDistanceToAttack(float allyZ, bool alerted)
     {
+        Ally.transform.position = new Vector3(30, 1, allyZ);
         Player.transform.position = new Vector3(0, 1, 10);
         Engine.Frame(ExampleScene.Step);
 
         Assert.Equal(AIState.Attack, Enemy.state);
         Assert.Same(Player.transform, Enemy.Enemy);
-        Assert.Same(Player.transform, Ally.Enemy);
-        Assert.NotEqual(AIState.Patrul, Ally.state);
+        Assert.Equal(alerted, Ally.Enemy == Player.transform);
+        Assert.Equal(alerted, Ally.state != AIState.Patrul);
     }
 
-    [Fact]
-    public void ARepositionRunsAtRunSpeedToASurfacePointAndReturnsToAttack()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void ARepositionRunsAtRunSpeedToASurfacePointAndReturnsToAttack(float blendAtStart)
     {
         Ally.gameObject.SetActive(false);
         Enemy.state = AIState.Attack;
         Enemy.Enemy = Player.transform;
         Enemy.AttackRepeat = 10;
         Player.transform.position = new Vector3(0, 1, 8);
-        Assert.True(Run(() => Enemy.state == AIState.ChangePos && !Enemy.Agent.isStopped, 10));
+        Assert.True(Run(() => Enemy.state == AIState.ChangePos, 10));
+        Enemy.curSpeed = blendAtStart;
+        Assert.True(Run(() => !Enemy.Agent.isStopped, 5));
         Vector3 from = Enemy.transform.position;
         float speed = 0;
         float vertical = 0;
@@ -74,7 +81,7 @@ public class JobTests : SceneTests
     public void ABurstSpendsMaxFireAndRepeatShotsOfBulletsFlyingAtThePlayer()
     {
         Ally.gameObject.SetActive(false);
-        Player.transform.position = new Vector3(0, 1, 10);
+        Player.transform.position = new Vector3(0, 1, 30);
         EnemyWeapon rifle = Enemy.Weapons[0];
         HashSet<GameObject> bullets = new HashSet<GameObject>();
         bool flashed = false;
@@ -82,6 +89,7 @@ public class JobTests : SceneTests
         {
             foreach (GameObject bullet in GameObject.FindGameObjectsWithTag("Bullet").Where(bullets.Add))
             {
+                Assert.InRange((Player.transform.position - Enemy.transform.position).magnitude, 0, rifle.PreAttackDistance);
                 Assert.Equal(rifle.DMG, bullet.GetComponent<Bullet>().DMG);
                 Assert.InRange(Vector3.Angle(bullet.GetComponent<Rigidbody>().velocity, Player.transform.position - bullet.transform.position), 0, 1);
                 Assert.True(Enemy.Agent.isStopped);
@@ -92,15 +100,31 @@ public class JobTests : SceneTests
         }, 10));
         Assert.Equal(rifle.AmmoMax - Enemy.maxFireAndRepeat * rifle.AmmoFire, rifle.AmmoIn);
         Assert.Equal(Enemy.maxFireAndRepeat, Output.ToString().Split("Enemy plays RifleShot").Length - 1);
+
+        // A wall with no parent in the line of sight, then gone: the enemy still fires.
+        Assert.True(Run(() => Enemy.state == AIState.Attack, 10));
+        Scene.PlacePlayerAhead(Enemy, 10);
+        BoxCollider wall = new GameObject("Wall").AddComponent<BoxCollider>();
+        wall.transform.position = Enemy.CheckHere.position + (Player.transform.position - Enemy.CheckHere.position) * 0.2f;
+        wall.size = new Vector3(1, 4, 1);
+        Run(() => false, 1);
+        wall.gameObject.SetActive(false);
+        Assert.True(Run(() => rifle.AmmoIn < rifle.AmmoMax - Enemy.maxFireAndRepeat * rifle.AmmoFire, 6));
     }
 
-    [Fact]
-    public void AClosePlayerGetsAMeleeStrike()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AClosePlayerGetsAMeleeStrike(bool withSound)
     {
         Ally.gameObject.SetActive(false);
+        if (!withSound)
+        {
+            Enemy.Weapons[0].MeleeSound = new AudioClip[0];
+        }
         Player.transform.position = new Vector3(0, 1, 1.5f);
         Assert.True(Run(() => Enemy.animator.GetBool("Male"), 0.1f));
-        Assert.Contains("Enemy plays RiflePunch", Output.ToString());
+        Assert.Equal(withSound, Output.ToString().Contains("Enemy plays RiflePunch"));
         GameObject strike = null;
         Assert.True(Run(() => (strike = GameObject.FindGameObjectsWithTag("Bullet").FirstOrDefault()) != null, 1));
         Assert.Equal("MaleBullet(Clone)", strike.name);
@@ -196,8 +220,8 @@ public class JobTests : SceneTests
         Assert.Contains("line " + w[0] + " to " + w[1], drawn);
         Assert.Contains("line " + w[1] + " to " + w[2], drawn);
         Assert.Contains("line " + w[0] + " to " + w[2], drawn);
-        Assert.Contains(Color.magenta + " wire sphere at " + Enemy.transform.position + " radius 125000", drawn);
+        Assert.Contains(Color.magenta + " wire sphere at " + Enemy.transform.position + " radius 2500", drawn);
         Assert.Contains(Color.blue + " wire sphere at " + Enemy.transform.position + " radius 80", drawn);
-        Assert.Contains(Color.white + " wire sphere at " + Enemy.transform.position + " radius 33750", drawn);
+        Assert.Contains(Color.white + " wire sphere at " + Enemy.transform.position + " radius 16000", drawn);
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -17,9 +18,9 @@ public class RuleTests : SceneTests
     {
         Player.transform.position = new Vector3(0, 1, 10);
         Engine.Frame(ExampleScene.Step);
-        Player.transform.position = Enemy.transform.position + new Vector3(0, 0, 52);
+        Player.transform.position = Enemy.transform.position + new Vector3(0, 0, 38);
         Assert.False(Run(() => Enemy.state == AIState.Patrul, 0.5f));
-        Player.transform.position = Enemy.transform.position + new Vector3(0, 0, 70);
+        Player.transform.position = Enemy.transform.position + new Vector3(0, 0, 42);
         Assert.True(Run(() => Enemy.state == AIState.Patrul && !Enemy.Agent.isStopped, 2));
         Assert.Equal(AIStatePatrul.Go, Enemy.statePatrul);
     }
@@ -36,8 +37,24 @@ public class RuleTests : SceneTests
         Player.transform.position = new Vector3(0, 1, 6);
         Assert.True(Run(() => Enemy.animator.GetBool("Male"), 10));
         Assert.Same(Enemy.Weapons[1], Enemy.curWeapon);
-        Assert.InRange((Player.transform.position - Enemy.transform.position).sqrMagnitude, 0, Enemy.MaleAttackDist);
+        Assert.InRange((Player.transform.position - Enemy.transform.position).magnitude, 0, 2);
         Assert.DoesNotContain("Shot", Output.ToString());
+    }
+
+    [Fact]
+    public void WhenNoProbeMeetsASurfaceTheRepositionEndsWhereTheEnemyStands()
+    {
+        Ally.gameObject.SetActive(false);
+        foreach (Transform cast in Enemy.RandomCasts)
+        {
+            cast.rotation = Quaternion.LookRotation(Vector3.up);
+        }
+        Player.transform.position = new Vector3(0, 1, 8);
+        Assert.True(Run(() => Enemy.state == AIState.ChangePos, 10));
+        Vector3 from = Enemy.transform.position;
+        Task<bool> back = Task.Run(() => Run(() => Enemy.state == AIState.Attack, 5));
+        Assert.True(back.Wait(20000) && back.Result);
+        Assert.Equal(from, Enemy.transform.position);
     }
 
     [Fact]

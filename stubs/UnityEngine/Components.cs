@@ -72,7 +72,8 @@ namespace UnityEngine
                 return;
             }
             transform.rotation = Quaternion.LookRotation(way);
-            transform.position = transform.position + way.normalized * Math.Min(speed * deltaTime, left);
+            // As Unity's agent does, it steps on until it is inside stoppingDistance.
+            transform.position = transform.position + way.normalized * Math.Min(speed * deltaTime, way.magnitude);
         }
     }
 

@@ -19,11 +19,12 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
+        public Vector3 center;
         public Vector3 size = new Vector3(1, 1, 1);
 
         Vector3 Min
         {
-            get { return transform.position - size / 2; }
+            get { return transform.position + center - size / 2; }
         }
 
         internal override bool Cast(Vector3 origin, Vector3 direction, out float distance)
