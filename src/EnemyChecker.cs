@@ -71,6 +71,7 @@ public class EnemyChecker : MonoBehaviour
     void OnDrawGizmos()
     {
         Gizmos.color = Color.magenta;
-        Gizmos.DrawWireSphere(transform.position, EngageDistance);
+        // Once Start has run, EngageDistance holds the square of the range.
+        Gizmos.DrawWireSphere(transform.position, myTransform != null ? Mathf.Sqrt(EngageDistance) : EngageDistance);
     }
 }

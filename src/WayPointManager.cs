@@ -5,7 +5,7 @@ public class WayPointManager : MonoBehaviour {
     public Transform[] WayPoints;
     /// <summary>
     /// This draws consecutive waypoint links and then closes the loop from the last point back to
-    /// the first. It needs at least one waypoint.
+    /// the first, once there is a waypoint.
     /// </summary>
     void OnDrawGizmos()
     {
@@ -16,6 +16,7 @@ public class WayPointManager : MonoBehaviour {
                 Gizmos.DrawLine(WayPoints[i - 1].position, WayPoints[i].position);
             }
         }
-        Gizmos.DrawLine(WayPoints[0].position, WayPoints[WayPoints.Length-1].position);
+        if (WayPoints.Length > 0)
+            Gizmos.DrawLine(WayPoints[0].position, WayPoints[WayPoints.Length-1].position);
     }
 }

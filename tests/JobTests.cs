@@ -220,7 +220,7 @@ public class JobTests : SceneTests
         Assert.Contains("line " + w[0] + " to " + w[1], drawn);
         Assert.Contains("line " + w[1] + " to " + w[2], drawn);
         Assert.Contains("line " + w[0] + " to " + w[2], drawn);
-        Assert.Contains(Color.magenta + " wire sphere at " + Enemy.transform.position + " radius 2500", drawn);
+        Assert.Contains(Color.magenta + " wire sphere at " + Enemy.transform.position + " radius 50", drawn);
         Assert.Contains(Color.blue + " wire sphere at " + Enemy.transform.position + " radius 80", drawn);
         Assert.Contains(Color.white + " wire sphere at " + Enemy.transform.position + " radius 16000", drawn);
     }

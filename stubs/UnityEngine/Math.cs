@@ -170,6 +170,11 @@ namespace UnityEngine
         {
             return Math.Abs(f);
         }
+
+        public static float Sqrt(float f)
+        {
+            return (float)Math.Sqrt(f);
+        }
     }
 
     public struct Color
