@@ -676,11 +676,13 @@ public class AIMain : MonoBehaviour
             Debug.DrawLine(CheckPos, EnemyPos);
 
             #region Dist
-            // Past StopFindDist the agent gives up the chase and resumes patrol.
+            // Past StopFindDist the agent gives up the chase and resumes patrol, and a reposition
+            // drawn in this same pass is dropped.
             if (curDist > StopFindDist)
             {
                 LastStateGo=true;
                 state = AIState.Patrul;
+                Randomed = false;
 
             }
             else

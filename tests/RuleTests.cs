@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,25 @@ public class RuleTests : SceneTests
         Player.transform.position = Enemy.transform.position + new Vector3(0, 0, 42);
         Assert.True(Run(() => Enemy.state == AIState.Patrul && !Enemy.Agent.isStopped, 2));
         Assert.Equal(AIStatePatrul.Go, Enemy.statePatrul);
+    }
+
+    [Fact]
+    public void GivingUpInsideWeaponRangeLeavesNoRepositionPending()
+    {
+        Ally.gameObject.SetActive(false);
+        Enemy.StopFindDist = 15;
+        float distance = 18;
+        Func<bool> inSight = () =>
+        {
+            if (Enemy.state == AIState.Patrul)
+            {
+                Scene.PlacePlayerAhead(Enemy, distance);
+            }
+            return Enemy.state == AIState.ChangePos;
+        };
+        Run(inSight, 20);
+        distance = 10;
+        Assert.True(Run(inSight, 10));
     }
 
     [Fact]
