@@ -98,7 +98,8 @@ public class JobTests : SceneTests
             flashed |= rifle.Muzzle.activeSelf;
             return bullets.Count == Enemy.maxFireAndRepeat && flashed;
         }, 10));
-        Assert.Equal(rifle.AmmoMax - Enemy.maxFireAndRepeat * rifle.AmmoFire, rifle.AmmoIn);
+        int afterBurst = rifle.AmmoMax - Enemy.maxFireAndRepeat * rifle.AmmoFire;
+        Assert.Equal(afterBurst, rifle.AmmoIn);
         Assert.Equal(Enemy.maxFireAndRepeat, Output.ToString().Split("Enemy plays RifleShot").Length - 1);
 
         // A wall with no parent in the line of sight, then gone: the enemy still fires.
@@ -109,7 +110,7 @@ public class JobTests : SceneTests
         wall.size = new Vector3(1, 4, 1);
         Run(() => false, 1);
         wall.gameObject.SetActive(false);
-        Assert.True(Run(() => rifle.AmmoIn < rifle.AmmoMax - Enemy.maxFireAndRepeat * rifle.AmmoFire, 6));
+        Assert.True(Run(() => rifle.AmmoIn < afterBurst, 6));
     }
 
     [Theory]
