@@ -398,7 +398,7 @@ public class AIMain : MonoBehaviour
             }
             LastAttack = Time.timeSinceLevelLoad + AttackRepeat;
             curWeapon.Point.LookAt(EnemyPos);
-            Rigidbody bullet = (Rigidbody)Instantiate(curWeapon.Bullet, curWeapon.Point.position, curWeapon.Point.rotation);
+            Rigidbody bullet = Instantiate(curWeapon.Bullet, curWeapon.Point.position, curWeapon.Point.rotation);
             // The force is scaled by 1000, so BulletSpeed 10 applies a force of 10000 along the
             // barrel.
             bullet.AddForce(bullet.transform.forward * 1000 * curWeapon.BulletSpeed);
@@ -446,7 +446,7 @@ public class AIMain : MonoBehaviour
         }
         LastAttack = Time.timeSinceLevelLoad + MaleRifle.length;
         curWeapon.Point.LookAt(EnemyPos);
-        Rigidbody bullet = (Rigidbody)Instantiate(MaleBullet, curWeapon.Point.position, curWeapon.Point.rotation);
+        Rigidbody bullet = Instantiate(MaleBullet, curWeapon.Point.position, curWeapon.Point.rotation);
         bullet.AddForce(bullet.transform.forward * 1000 * curWeapon.BulletSpeed);
         if (curWeapon.WeaponType == WeaponState.Pistol)
         {
@@ -892,7 +892,7 @@ public class AIMain : MonoBehaviour
         foreach (Rigidbody R in rgs)
         {
             R.tag = "Team1";
-            ToAI ai= R.gameObject.AddComponent<ToAI>() as ToAI;
+            ToAI ai= R.gameObject.AddComponent<ToAI>();
             ai.AI = this;
         }
     }
