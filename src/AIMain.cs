@@ -466,8 +466,7 @@ public class AIMain : MonoBehaviour
     /// </summary>
     IEnumerator Reload()
     {
-        float Dist = Mathf.Infinity;
-        float DistTo = Dist;
+        float DistTo;
         Vector3 point = ZoneControl.GetNearZone(myPos, EnemyPos, out DistTo);
         if (DistTo < 1000)
         {
@@ -843,8 +842,7 @@ public class AIMain : MonoBehaviour
                     int tries = RandomCasts.Length * 10;
                     do
                     {
-                        int castIndex = Random.Range(0, RandomCasts.Length);
-                        Transform CurRandomCast = RandomCasts[castIndex];
+                        Transform CurRandomCast = RandomCasts[Random.Range(0, RandomCasts.Length)];
                         if (Physics.Raycast(CurRandomCast.position, CurRandomCast.forward, out hit, 15) && hit.collider.CompareTag("Untagged"))
                         {
                             ok = true;
