@@ -202,13 +202,13 @@ public class AIMain : MonoBehaviour
     {
         curSpeed += Time.deltaTime * 10;
         Agent.speed = RunSpeed;
-        if (curSpeed < 1 && AgentGo)
+        if (curSpeed < RunASPeed && AgentGo)
         {
             Invoke("SpeedRun", Time.deltaTime);
         }
         else
         {
-            curSpeed = 1;
+            curSpeed = RunASPeed;
         }
         animator.SetFloat("Vertical", curSpeed);
     }
