@@ -876,7 +876,7 @@ public class AIMain : MonoBehaviour
         }
         #endregion
         #endregion
-        // Start schedules the next pass. The interval is the last frame's deltaTime, or 2 s until
+        // This schedules the next pass. The interval is the last frame's deltaTime, or 2 s until
         // one has been set.
         Invoke("AutoUpdate", UpdateTime);
     }
