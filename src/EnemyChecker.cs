@@ -43,9 +43,9 @@ public class EnemyChecker : MonoBehaviour
                         AIMain.state = AIState.Attack;
                         // Every object sharing this object's tag and inside the engage range gets
                         // SetEnemy, which includes this object itself.
-                        GameObject[] spawnPoints = GameObject.FindGameObjectsWithTag(tag);
+                        GameObject[] allies = GameObject.FindGameObjectsWithTag(tag);
                         Vector3 MyPos = myTransform.position;
-                        foreach (GameObject x in spawnPoints)
+                        foreach (GameObject x in allies)
                         {
                             if ((x.transform.position - MyPos).sqrMagnitude < EngageDistance)
                             {
