@@ -23,12 +23,12 @@ public class HideZoneControl : MonoBehaviour
     public Vector3 GetNearZone(Vector3 iAm, Vector3 enemy, out float Distance)
     {
         Vector3 point = new Vector3(0, 0, 0);
-        bool Naw = false;
-        Vector3 point1 = new Vector3(0, 0, 0);
+        bool hidden = false;
+        Vector3 hiddenPoint = new Vector3(0, 0, 0);
         float Dist = Mathf.Infinity;
         float cdist;
         float dist = 0;
-        float dist1 = 0;
+        float hiddenDist = 0;
         foreach (Vector3 x in Zones)
         {
             cdist = (x - iAm).sqrMagnitude;
@@ -39,17 +39,17 @@ public class HideZoneControl : MonoBehaviour
                 dist = cdist;
                 if (Physics.Linecast(x, enemy))
                 {
-                    dist1 = cdist;
-                    Naw = true;
-                    point1 = x;
+                    hiddenDist = cdist;
+                    hidden = true;
+                    hiddenPoint = x;
                 }
             }
         }
-        Debug.Log("FInd NEAR " + Naw + " " + point1);
-        if (Naw)
+        Debug.Log("FInd NEAR " + hidden + " " + hiddenPoint);
+        if (hidden)
         {
-            Distance = dist1;
-            return point1;
+            Distance = hiddenDist;
+            return hiddenPoint;
         }
         else
         {
