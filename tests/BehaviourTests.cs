@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class JobTests : SceneTests
+public class BehaviourTests : SceneTests
 {
     [Theory]
     [InlineData(10, true)]
